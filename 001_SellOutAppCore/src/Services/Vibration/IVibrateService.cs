@@ -1,0 +1,10 @@
+namespace SellOutApp.Core.Services.Vibration
+{
+    /// <summary>
+    /// Add vibration support
+    /// </summary>
+    public interface IVibrateService
+    {
+        void VibrateShortly();
+    }
+}

@@ -1,0 +1,8 @@
+namespace SellOutApp.Core.ViewModels.Parameters
+{
+    public enum WarrantyOperation
+    {
+        Activation,
+        Check
+    }
+}
