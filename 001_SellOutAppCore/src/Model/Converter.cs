@@ -51,8 +51,9 @@ namespace SellOutApp.Core.Model
             };
 
             // Must run after BrandCode, WarrantyCardValidated, IsMaterialNrResolved and
-            // IsSerialNumberValidated are set.
-            sellOut.SyncStatus = sellOut.NeedValidation() ? SyncStatus.Pending : SyncStatus.Validated;
+            // IsSerialNumberValidated are set. A record that needs validation waits as
+            // PendingValidation; any other is Pending, ready to send.
+            sellOut.SyncStatus = sellOut.NeedValidation() ? SyncStatus.PendingValidation : SyncStatus.Pending;
 
             if (position != null)
             {
@@ -72,7 +73,7 @@ namespace SellOutApp.Core.Model
         }
 
         /// <summary>
-        /// True when a record must stay Pending for back-office review; unknown brands never need
+        /// True when a record must wait as PendingValidation for its check; unknown brands never need
         /// it.
         /// </summary>
         static bool NeedValidation(this SellOutData sellOut)
@@ -81,11 +82,11 @@ namespace SellOutApp.Core.Model
             {
                 case Services.Brand.Dorvera:
                     return !sellOut.WarrantyCardValidated;
-                case Services.Brand.MidafenGlobal:
-                case Services.Brand.MidafenFrEsInit:
-                case Services.Brand.MidafenBeNethInit:
+                case Services.Brand.Syrarex:
+                case Services.Brand.Evbelor:
+                case Services.Brand.Dortanor:
                     // A null serial validation counts as unvalidated, while a false value does not
-                    // trigger Pending.
+                    // trigger PendingValidation.
                     return !sellOut.IsMaterialNrResolved || !sellOut.IsSerialNumberValidated.HasValue;
                 default:
                     return false;

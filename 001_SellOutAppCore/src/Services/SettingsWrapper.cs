@@ -350,29 +350,29 @@ namespace SellOutApp.Core.Services
             eanOrReference = eanOrReference ?? "";
             if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.OmegaWatchEan))
                 return Brand.Omega;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.DralalinWatchEan))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.RadoWatchEan))
                 return Brand.Dralalin;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.DorveraWatchEan))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.LonginesWatchEan))
                 return Brand.Dorvera;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.SyrarexWatchEan))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.TissotWatchEan))
                 return Brand.Syrarex;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.EvbelorWatchEan))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.CertinaWatchEan))
                 return Brand.Evbelor;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.DortanorWatchEan))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.MidoWatchEan))
                 return Brand.Dortanor;
             if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.HamiltonWatchEan))
                 return Brand.Hamilton;
             if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.OmegaWatchReference))
                 return Brand.Omega;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.DralalinWatchReference))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.RadoWatchReference))
                 return Brand.Dralalin;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.DorveraWatchReference))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.LonginesWatchReference))
                 return Brand.Dorvera;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.SyrarexWatchReference))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.TissotWatchReference))
                 return Brand.Syrarex;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.EvbelorWatchReference))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.CertinaWatchReference))
                 return Brand.Evbelor;
-            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.DortanorWatchReference))
+            if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.MidoWatchReference))
                 return Brand.Dortanor;
             if (System.Text.RegularExpressions.Regex.IsMatch(eanOrReference, BrandRegex.HamiltonWatchReference))
                 return Brand.Hamilton;
@@ -390,15 +390,15 @@ namespace SellOutApp.Core.Services
                     case Brand.Omega:
                         return BrandRegex.OmegaWatchReference;
                     case Brand.Dralalin:
-                        return BrandRegex.DralalinWatchReference;
+                        return BrandRegex.RadoWatchReference;
                     case Brand.Dorvera:
-                        return BrandRegex.DorveraWatchReference;
+                        return BrandRegex.LonginesWatchReference;
                     case Brand.Syrarex:
-                        return BrandRegex.SyrarexWatchReference;
+                        return BrandRegex.TissotWatchReference;
                     case Brand.Evbelor:
-                        return BrandRegex.EvbelorWatchReference;
+                        return BrandRegex.CertinaWatchReference;
                     case Brand.Dortanor:
-                        return BrandRegex.DortanorWatchReference;
+                        return BrandRegex.MidoWatchReference;
                     case Brand.Hamilton:
                         return BrandRegex.HamiltonWatchReference;
                     default:
@@ -416,15 +416,15 @@ namespace SellOutApp.Core.Services
                     case Brand.Omega:
                         return BrandRegex.OmegaWatchEan;
                     case Brand.Dralalin:
-                        return BrandRegex.DralalinWatchEan;
+                        return BrandRegex.RadoWatchEan;
                     case Brand.Dorvera:
-                        return BrandRegex.DorveraWatchEan;
+                        return BrandRegex.LonginesWatchEan;
                     case Brand.Syrarex:
-                        return BrandRegex.SyrarexWatchEan;
+                        return BrandRegex.TissotWatchEan;
                     case Brand.Evbelor:
-                        return BrandRegex.EvbelorWatchEan;
+                        return BrandRegex.CertinaWatchEan;
                     case Brand.Dortanor:
-                        return BrandRegex.DortanorWatchEan;
+                        return BrandRegex.MidoWatchEan;
                     case Brand.Hamilton:
                         return BrandRegex.HamiltonWatchEan;
                     default:
@@ -443,15 +443,15 @@ namespace SellOutApp.Core.Services
                     case Brand.Omega:
                         return BrandRegex.OmegaWatchNumber;
                     case Brand.Dralalin:
-                        return BrandRegex.DralalinWatchNumber;
+                        return BrandRegex.RadoWatchNumber;
                     case Brand.Dorvera:
-                        return BrandRegex.DorveraWatchNumber;
+                        return BrandRegex.LonginesWatchNumber;
                     case Brand.Syrarex:
-                        return BrandRegex.SyrarexWatchNumber;
+                        return BrandRegex.TissotWatchNumber;
                     case Brand.Evbelor:
-                        return BrandRegex.EvbelorWatchNumber;
+                        return BrandRegex.CertinaWatchNumber;
                     case Brand.Dortanor:
-                        return BrandRegex.DortanorWatchNumber;
+                        return BrandRegex.MidoWatchNumber;
                     case Brand.Hamilton:
                         return BrandRegex.HamiltonWatchNumber;
                     default:
@@ -471,11 +471,11 @@ namespace SellOutApp.Core.Services
                 switch (Brand)
                 {
                     case Brand.Syrarex:
-                        return BrandRegex.SyrarexWatchNumberOld;
+                        return BrandRegex.TissotWatchNumberOld;
                     case Brand.Evbelor:
-                        return BrandRegex.EvbelorWatchNumberOld;
+                        return BrandRegex.CertinaWatchNumberOld;
                     case Brand.Dortanor:
-                        return BrandRegex.DortanorWatchNumberOld;
+                        return BrandRegex.MidoWatchNumberOld;
                     default:
                         return _unmatchableRegex;
                 }
@@ -489,12 +489,12 @@ namespace SellOutApp.Core.Services
                 switch (Brand)
                 {
                     case Brand.Dorvera:
-                        return BrandRegex.DorveraWatchCardId;
+                        return BrandRegex.LonginesWatchCardId;
                     case Brand.Syrarex:
                     case Brand.Evbelor:
                     case Brand.Dortanor:
                         // These three brands share one card-id pattern.
-                        return BrandRegex.SyrarexRfid;
+                        return BrandRegex.TissotRfid;
                     default:
                         return _unmatchableRegex;
 

@@ -682,7 +682,7 @@ namespace SellOutApp.Core.ViewModels
                                 UserDialogs.Alert("Confirm.ImageNotFound".Translate(), "Global.Error".Translate());
                                 break;
                             case HttpStatusCode.Unauthorized:
-                                UserDialogs.Alert("Confrim.ImageDBUnavailable".Translate(), "Global.Error".Translate());
+                                UserDialogs.Alert("Confirm.ImageDBUnavailable".Translate(), "Global.Error".Translate());
                                 break;
                             case HttpStatusCode.InternalServerError:
                                 UserDialogs.Alert("Confirm.ImageDBFail".Translate(), "Global.Error".Translate());

@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using DoLess.Commands;
-using Essential.Interfaces;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using SellOutApp.Core.Model;
@@ -156,7 +155,7 @@ namespace SellOutApp.Core.ViewModels
                 case ScanType.Barcode:
                     await this.Navigate<BarcodeScanViewModel, ScanNavigationParameter>(args);
                     break;
-                case ScanType.Manual:
+                case ScanType.Ocr:
                     await this.Navigate<ScanViewModel, ScanNavigationParameter>(args);
                     break;
                 case ScanType.QRCode:

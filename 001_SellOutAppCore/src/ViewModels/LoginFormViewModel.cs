@@ -10,7 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using SellOutApp.Core.ViewModels.Base;
 using System.Text.RegularExpressions;
-using SellOutApp.Core.Services.Konnector.DTO.Error;
 using SellOutApp.Core.Services;
 using System.Net.Mail;
 using System.Collections.Generic;

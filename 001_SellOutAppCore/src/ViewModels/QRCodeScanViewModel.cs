@@ -21,7 +21,7 @@ namespace SellOutApp.Core.ViewModels
 {
     /// <summary>
     /// Drives the two-step scan: first the warranty card QR code (or an EAN datamatrix for Dralalin
-    /// and Quasavel), then the watch datamatrix. HasScannedOnce and HasScannedTwice record
+    /// and Hamilton), then the watch datamatrix. HasScannedOnce and HasScannedTwice record
     /// progress.
     /// </summary>
     public class QRCodeScanViewModel : ScanViewModel
@@ -55,12 +55,12 @@ namespace SellOutApp.Core.ViewModels
         }
 
         /// <summary>
-        /// Dralalin and Quasavel never scan a card QR code, so they show the datamatrix texts from
+        /// Dralalin and Hamilton never scan a card QR code, so they show the datamatrix texts from
         /// the start.
         /// </summary>
-        public string TitleText => hasScannedOnce || SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Quasavel ? DataMatrixTitleText : QRCodeTitleText;
+        public string TitleText => hasScannedOnce || SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Hamilton ? DataMatrixTitleText : QRCodeTitleText;
 
-        public string DescriptionText => hasScannedOnce || SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Quasavel ? DataMatrixDescriptionText : QRCodeDescriptionText;
+        public string DescriptionText => hasScannedOnce || SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Hamilton ? DataMatrixDescriptionText : QRCodeDescriptionText;
 
         public static string CancelText => Utils.Translate("Global.Cancel");
 
@@ -138,7 +138,7 @@ namespace SellOutApp.Core.ViewModels
                 if (HasScannedOnce && HasScannedTwice)
                 {
                     StopScanning();
-                    if (SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Quasavel)
+                    if (SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Hamilton)
                     {
                         await GoToConfirmCommand.ExecuteAsync();
                     }
@@ -192,8 +192,8 @@ namespace SellOutApp.Core.ViewModels
             {
                 var barcodeFormats = new List<BarcodeFormat>() { BarcodeFormat.DATA_MATRIX };
 
-                // Quasavel scans only datamatrix codes, so QR codes are not decoded for it.
-                if (SettingsWrapper.Brand != Brand.Quasavel)
+                // Hamilton scans only datamatrix codes, so QR codes are not decoded for it.
+                if (SettingsWrapper.Brand != Brand.Hamilton)
                 {
                     barcodeFormats.Add(BarcodeFormat.QR_CODE);
                 }
@@ -216,10 +216,10 @@ namespace SellOutApp.Core.ViewModels
         public async Task SkipScanAsync()
         {
             // Skipping the first step asks for the card id by hand, except for Dralalin and
-            // Quasavel where it just advances; skipping the second step marks scanning complete.
+            // Hamilton where it just advances; skipping the second step marks scanning complete.
             if (!HasScannedOnce && !HasScannedTwice)
             {
-                if (SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Quasavel)
+                if (SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Hamilton)
                 {
                     HasScannedOnce = true;
                 }
@@ -245,7 +245,7 @@ namespace SellOutApp.Core.ViewModels
                         try
                         {
                             // Cannot be true here, since those brands took the branch above.
-                            if (SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Quasavel)
+                            if (SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Hamilton)
                             {
                                 await AnalyseScannedDatamatrixValue(promptValue.Value);
                             }
@@ -349,9 +349,9 @@ namespace SellOutApp.Core.ViewModels
             try
             {
                 var scannedValue = ScannedValueHelper.FetchDatamatrixInfoData(textValue, SettingsWrapper.LaunchBrandCode);
-                // Dralalin and Quasavel read two datamatrix codes: the first must carry an EAN, the
+                // Dralalin and Hamilton read two datamatrix codes: the first must carry an EAN, the
                 // second a serial number; reads lacking the needed field are ignored.
-                if (SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Quasavel)
+                if (SettingsWrapper.Brand == Brand.Dralalin || SettingsWrapper.Brand == Brand.Hamilton)
                 {
                     if (!HasScannedOnce && !string.IsNullOrWhiteSpace(scannedValue.EAN))
                     {

@@ -239,7 +239,7 @@ namespace SellOutApp.Core.ViewModels
             // included.
             if (Items.Any(x => Utils.IsSyncStatusError(x.Status)))
             {
-                UserDialogs.Alert(Utils.Translate("History.SyncErrorText"), Utils.Translate("GlobalError"));
+                UserDialogs.Alert(Utils.Translate("History.SyncErrorText"), Utils.Translate("Global.Error"));
             }
         }
 
@@ -379,9 +379,9 @@ namespace SellOutApp.Core.ViewModels
                 case Brand.Dorvera:
                     await CheckValidityDorvera(sellOut);
                     break;
-                case Brand.PritaLor:
-                case Brand.QuasavelArm:
-                case Brand.DralalinWatch:
+                case Brand.Syrarex:
+                case Brand.Evbelor:
+                case Brand.Dortanor:
                     await CheckValidityTCM(sellOut);
                     break;
             }

@@ -106,7 +106,7 @@ namespace SellOutApp.Core.ViewModels.Items
         /// Only Longines records show a warranty card id, matching the card id pattern kept for
         /// Longines alone.
         /// </summary>
-        public bool IsCardIdVisible => WatchBrand == Services.Brand.Longines;
+        public bool IsCardIdVisible => WatchBrand == Services.Brand.Dorvera;
 
         public bool IsWarrantyCardValidated => SellOutData.WarrantyCardValidated;
 

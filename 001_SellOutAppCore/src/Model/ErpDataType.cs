@@ -1,0 +1,10 @@
+namespace SellOutApp.Core.Model
+{
+    /// <summary>
+    /// Kind of record sent to the back office as TransactionalDataDTO.Type.
+    /// </summary>
+    public enum ErpDataType
+    {
+        SellOut = 1
+    }
+}
