@@ -90,7 +90,7 @@ namespace SellOutApp.Core.Repository
             {
                 return selectedShop;
             }
-            else if (selectedShop.ShopMasterId == 0)
+            else if ((selectedShop.ShopMasterId ?? 0) == 0)
             {
                 return null;
             }
