@@ -55,7 +55,7 @@ namespace SellOutApp.Droid.Activities
             skipButton.Text = Utils.Translate("Scan.Skip");
 
             // One brand asks for confirmation before skipping; others skip at once.
-            if (SettingsWrapper.Brand == Core.Services.Brand.Obrotix)
+            if (SettingsWrapper.Brand == Core.Services.Brand.Syrarex)
             {
                 skipButton.Click += SkipWithPrompt;
             }

@@ -13,7 +13,6 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using SellOutApp.Core.Helpers;
-using SellOutApp.Core.Helpers.Enums;
 using SellOutApp.Core.Services.Theme;
 using SellOutApp.Core.Model;
 using SellOutApp.Core.Services;
@@ -267,7 +266,7 @@ namespace SellOutApp.Droid.Activities
 
                 // For this brand only, the scan button becomes a warranty deactivation button when
                 // a return is selected.
-                if (SettingsWrapper.Brand == SellOutApp.Core.Services.Brand.FenlarioDirect)
+                if (SettingsWrapper.Brand == SellOutApp.Core.Services.Brand.Omega)
                 {
                     scanButton.Text = sellInSelected ? Utils.Translate("Home.DeactivateWarranty") : Utils.Translate("Home.ScanButton");
                 }

@@ -9,10 +9,8 @@ using Android.Widget;
 using Acr.UserDialogs;
 using MvvmCross;
 using MvvmCross.Commands;
-using SellOutApp.Core.Messages;
 using SellOutApp.Core.Services;
 using SellOutApp.Core.Services.Theme;
-using SellOutApp.Core.UI;
 using SellOutApp.Core.ViewModels;
 using SellOutApp.Droid.Activities.Base;
 using System;
@@ -94,8 +92,8 @@ namespace SellOutApp.Droid.Activities
             this.codeExample = customOverlay.FindViewById<ImageView>(Resource.Id.card_view);
             // These two brands show a different sample card image; every other brand keeps the
             // layout default.
-            if (SettingsWrapper.Brand == Core.Services.Brand.MARS_2
-                || SettingsWrapper.Brand == Core.Services.Brand.MARS_7)
+            if (SettingsWrapper.Brand == Core.Services.Brand.Dralalin
+                || SettingsWrapper.Brand == Core.Services.Brand.Hamilton)
             {
                 codeExample.SetImageResource(Resource.Drawable.mars_cards);
             }
@@ -129,18 +127,18 @@ namespace SellOutApp.Droid.Activities
             // steps.
             switch (SettingsWrapper.Brand)
             {
-                case Core.Services.Brand.BEEFEATER_1:
+                case Core.Services.Brand.Omega:
                     this.qrcodeCardAim001.Visibility = ViewStates.Visible;
                     break;
-                case Core.Services.Brand.MARS_3:
+                case Core.Services.Brand.Dorvera:
                     this.qrcodeCardAim003.Visibility = this.ViewModel.HasScannedOnce ? ViewStates.Invisible : ViewStates.Visible;
                     this.datamatrixCardAim.Visibility = this.ViewModel.HasScannedOnce ? ViewStates.Visible : ViewStates.Invisible;
                     break;
-                case Core.Services.Brand.MARS_2:
+                case Core.Services.Brand.Dralalin:
                     this.datamatrixCardAim_002_1.Visibility = this.ViewModel.HasScannedOnce ? ViewStates.Invisible : ViewStates.Visible;
                     this.datamatrixCardAim_002_2.Visibility = this.ViewModel.HasScannedOnce ? ViewStates.Visible : ViewStates.Invisible;
                     break;
-                case Core.Services.Brand.MARS_7:
+                case Core.Services.Brand.Hamilton:
                     this.datamatrixAim_007_1.Visibility = this.ViewModel.HasScannedOnce ? ViewStates.Invisible : ViewStates.Visible;
                     this.datamatrixAim_007_2.Visibility = this.ViewModel.HasScannedOnce ? ViewStates.Visible : ViewStates.Invisible;
                     break;

@@ -14,8 +14,6 @@ using Android.Widget;
 using JP.CO.Cyberagent.Android.Gpuimage;
 using MvvmCross;
 using MvvmCross.Binding.BindingContext;
-using SellOutApp.Core.Enum;
-using SellOutApp.Core.Services.Cgs;
 using SellOutApp.Core.ViewModels;
 using SellOutApp.Droid.Activities.Base;
 using SellOutApp.Droid.Services;

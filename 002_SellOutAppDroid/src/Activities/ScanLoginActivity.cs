@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using MvvmCross;
-using SellOutApp.Core.Messages;
 using SellOutApp.Core.Services;
 using SellOutApp.Core.Services.Theme;
 using SellOutApp.Core.ViewModels;

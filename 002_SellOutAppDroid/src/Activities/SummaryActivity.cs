@@ -96,10 +96,10 @@ namespace SellOutApp.Droid.Activities
 
         private void StatusSegmentedControl_CheckedChange(object sender, RadioGroup.CheckedChangeEventArgs e)
         {
-            // The first segment selects the synced list and the other selects errors. The sync
-            // button is shown only on the synced list.
+            // The first segment selects the records still to send and the other the sent ones.
+            // The sync button is shown only on the list still to send.
             bool isSyncedOnCheck = e.CheckedId == segmentedButton1.Id;
-            this.ViewModel.DisplayedItemsStatus = isSyncedOnCheck ? SyncStatus.NOTICE_Path : SyncStatus.ERROR;
+            this.ViewModel.DisplayedItemsStatus = isSyncedOnCheck ? SyncStatus.Pending : SyncStatus.Sent;
             this.synchroniseButton.Visibility = isSyncedOnCheck ? ViewStates.Visible : ViewStates.Gone;
         }
 

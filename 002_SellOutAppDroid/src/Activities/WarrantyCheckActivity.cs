@@ -11,7 +11,6 @@ using SellOutApp.Droid.Views.Adapters;
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Crashes;
 using SellOutApp.Core.Helpers;
-using SellOutApp.Core.Helpers.Enums;
 
 namespace SellOutApp.Droid.Activities
 {

@@ -12,6 +12,7 @@ using SellOutApp.Core.Services;
 using SellOutApp.Core.ViewModels;
 using SellOutApp.Core.ViewModels.Items;
 using SellOutApp.Droid.Helpers.SettingsItemViewHolders;
+using Brand = SellOutApp.Core.Services.Brand;
 
 namespace SellOutApp.Droid.Helpers
 {
@@ -78,36 +79,36 @@ namespace SellOutApp.Droid.Helpers
             // holders keep the state of their previous item.
             switch (item.Status)
             {
-                case SyncStatus.Failed:
-                case SyncStatus.InvalidParams:
-                case SyncStatus.NotFoundOnRefData:
+                case SyncStatus.ErrorGeneric:
+                case SyncStatus.ErrorNotAuthorized:
+                case SyncStatus.ErrorConflict:
                     selloutHolder.SyncTextView.Text = "History.ItemSyncError".Translate();
                     selloutHolder.SyncTextView.SetTextColor(appleSystemRedAndroid);
                     selloutHolder.SyncTextView.Visibility = ViewStates.Visible;
                     break;
                     
-                case SyncStatus.InvalidReference:
+                case SyncStatus.ErrorNotResolvable:
                     selloutHolder.SyncTextView.Text = "History.InvalidReference".Translate();
                     selloutHolder.SyncTextView.SetTextColor(appleSystemRedAndroid);
                     selloutHolder.SyncTextView.Visibility = ViewStates.Visible;
                     break;
                     
-                case SyncStatus.Waiting:
+                case SyncStatus.PendingValidation:
                     selloutHolder.SyncTextView.Text = "History.ItemPendingValidation".Translate();
                     selloutHolder.SyncTextView.SetTextColor(materialGrey600Android);
                     selloutHolder.SyncTextView.Visibility = ViewStates.Visible;
                     break;
                     
-                case SyncStatus.InProgress:
+                case SyncStatus.Syncing:
                     selloutHolder.SyncTextView.Text = "History.InProgress".Translate();
                     selloutHolder.SyncTextView.SetTextColor(materialGrey600Android);
                     selloutHolder.SyncTextView.Visibility = ViewStates.Visible;
                     break;
                     
-                // Created and Synced hide the sync line; a status not listed here leaves whatever
+                // Pending and Sent hide the sync line; a status not listed here leaves whatever
                 // the recycled holder last showed.
-                case SyncStatus.Created:
-                case SyncStatus.Synced:
+                case SyncStatus.Pending:
+                case SyncStatus.Sent:
                     selloutHolder.SyncTextView.Visibility = ViewStates.Gone;
                     break;
             }
@@ -121,10 +122,10 @@ namespace SellOutApp.Droid.Helpers
                 Brand.Dralalin => Resource.Drawable.dralalinProductThumb,
                 Brand.Dorvera => Resource.Drawable.dorveraProductThumb,
                 Brand.Omega => Resource.Drawable.OmegaProductThumb,
-                Brand.RallaVel => Resource.Drawable.rallavelProductThumb,
-                Brand.Cyleno => Resource.Drawable.cylenoProductThumb,
-                Brand.Swatch => Resource.Drawable.swatchProductThumb,
-                Brand.Welvebex => Resource.Drawable.welvebexProductThumb,
+                Brand.Syrarex => Resource.Drawable.rallavelProductThumb,
+                Brand.Evbelor => Resource.Drawable.cylenoProductThumb,
+                Brand.Dortanor => Resource.Drawable.swatchProductThumb,
+                Brand.Hamilton => Resource.Drawable.welvebexProductThumb,
                 _ => Resource.Drawable.defaultProductThumb,
             };
             imageView.SetImageResource(imageResourceId);
