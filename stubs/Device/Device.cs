@@ -251,7 +251,50 @@ namespace SellOutApp.Device
                 blank.Erase(SKColors.DarkGray);
                 return new Bitmap(blank);
             }
-            return new Bitmap(SKBitmap.Decode(jpeg));
+            byte[] take;
+            lock (takes)
+            {
+                if (takesOf != jpeg)
+                {
+                    takesOf = jpeg;
+                    Array.Clear(takes);
+                }
+                var i = Random.Shared.Next(takes.Length);
+                take = takes[i] ??= Grainy(jpeg);
+            }
+            return new Bitmap(SKBitmap.Decode(take));
+        }
+
+        /// <summary>
+        /// A camera never gives the same pixels twice: each frame is one of 16 takes of the scene, each
+        /// with its own grain (every pixel mixed about one part in 20 with a random grey), picked at
+        /// random. The OCR scan relies on it, reading frame after frame.
+        /// </summary>
+        private readonly byte[][] takes = new byte[16][];
+        private byte[] takesOf;
+
+        /// <summary>Grain: random greys, drawn faintly over each take at a random offset.</summary>
+        private static readonly SKImage Grain = MakeGrain();
+
+        private static SKImage MakeGrain()
+        {
+            var greys = new byte[256 * 256];
+            new Random(1).NextBytes(greys);
+            using var bitmap = new SKBitmap(new SKImageInfo(256, 256, SKColorType.Gray8, SKAlphaType.Opaque));
+            System.Runtime.InteropServices.Marshal.Copy(greys, 0, bitmap.GetPixels(), greys.Length);
+            return SKImage.FromBitmap(bitmap);
+        }
+
+        private static byte[] Grainy(byte[] jpeg)
+        {
+            using var frame = SKBitmap.Decode(jpeg);
+            var offset = SKMatrix.CreateTranslation(Random.Shared.Next(256), Random.Shared.Next(256));
+            using (var shader = Grain.ToShader(SKShaderTileMode.Repeat, SKShaderTileMode.Repeat, offset))
+            using (var paint = new SKPaint { Shader = shader, Color = SKColors.White.WithAlpha(12) })
+            using (var canvas = new SKCanvas(frame))
+                canvas.DrawPaint(paint);
+            using var data = frame.Encode(SKEncodedImageFormat.Jpeg, 95);
+            return data.ToArray();
         }
 
         /// <summary>Puts a scene in front of the camera and lets the app look at it for a few frames.</summary>
@@ -336,7 +379,8 @@ namespace SellOutApp.Device
             return output.ToString();
         }
 
-        private static List<Dialog> OpenDialogs() => DialogHost.OpenDialogs.Where(d => d.IsShowing).ToList();
+        /// <summary>The dialogs on the screen: those of the activity in front (another activity's dialogs sit in its window, behind).</summary>
+        private List<Dialog> OpenDialogs() => DialogHost.OpenDialogs.Where(d => d.IsShowing && (d.Context is not Activity owner || owner == activities.Top)).ToList();
 
         private static void PrintDialog(Dialog dialog, StringBuilder output)
         {
@@ -449,21 +493,39 @@ namespace SellOutApp.Device
         private string Act(Func<string> action)
         {
             var result = ui.Invoke(action);
-            ui.WaitIdle();
+            WaitSettled();
             return result;
         }
 
         private string See(byte[] jpeg, string name)
         {
             Show(jpeg, name);
-            ui.WaitIdle();
+            WaitSettled();
             return null;
+        }
+
+        /// <summary>Waits until the UI thread is idle and the scanner's handlers (on its thread) are done.</summary>
+        private void WaitSettled()
+        {
+            var waited = System.Diagnostics.Stopwatch.StartNew();
+            // A handler waiting for the person to answer a dialog is settled.
+            // So is the person, while the screen shows "Loading..." (the app may be reading its store).
+            bool Busy() => (MobileBarcodeScanner.Handling > 0 || HttpInFlight.Count > 0 || ui.Invoke(() => OpenDialogs().Any(d => d is ProgressDialog)))
+                && waited.ElapsedMilliseconds < 20000
+                && !ui.Invoke(() => OpenDialogs().Any(d => d is AlertDialog a && d is not ProgressDialog && (a.ButtonTexts.Count > 0 || a.Items != null || a.CustomView != null)));
+            do
+            {
+                while (Busy())
+                    Thread.Sleep(20);
+                ui.WaitIdle();
+            }
+            while (Busy());
         }
 
         private string Wait(int milliseconds)
         {
             Thread.Sleep(milliseconds);
-            ui.WaitIdle();
+            WaitSettled();
             return null;
         }
 
@@ -593,12 +655,17 @@ namespace SellOutApp.Device
                 {
                     MobileBarcodeScanner.Showing?.Cancel();
                     activities.Clear();
+                    // Switched off, no dialog stays on the screen (the next device would show it).
+                    foreach (var dialog in DialogHost.OpenDialogs)
+                        dialog.Dismiss();
                 });
                 ui.WaitIdle(100, 3000);
                 // The process may start another device: the app's set-up, container and stores go
-                // with this one (the app's own static caches, e.g. SettingsWrapper's, stay: same brand only).
+                // with this one (the app's own static caches, e.g. SettingsWrapper's, stay: same brand only),
+                // but for the configuration file SettingsWrapper read, as a new process would read it anew.
                 ui.Invoke(() =>
                 {
+                    typeof(SellOutApp.Core.Services.SettingsWrapper).GetField("_settingService", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
                     MvvmCross.Platforms.Android.Core.MvxAndroidSetupSingleton.Reset();
                     MvvmCross.IoC.MvxIoCProvider.Initialize();
                     MvvmCross.Base.MvxMainThread.Context = null;

@@ -32,7 +32,7 @@ namespace SellOutApp.Core.ViewModels
 
         public bool IsWarrantyCheckScan = false;
 
-        public string PleaseScanText { get => $"{Utils.Translate("Scan.PromptTitle", Utils.Translate(WatchNumberResultFound ? "Scan.Barcode" : "Scan.DataMatrix"), Utils.Translate(WatchNumberResultFound ? "Global.Serial" : "Global.Reference"))}"; }
+        public string PleaseScanText { get => $"{Utils.Translate("Scan.PromptTitle", Utils.Translate(WatchNumberResultFound ? "Scan.Barcode" : "Scan.DataMatrix"), Utils.Translate(WatchNumberResultFound ? "Global.Reference" : "Global.Serial"))}"; }
 
         public string LocationText { get => $"{Utils.Translate(WatchNumberResultFound ? "Scan.BarcodeDesc" : "Scan.DatamatrixDesc")}"; }
 

@@ -49,6 +49,7 @@ namespace SellOutApp.Droid.Activities
             MobileBarcodeScanner.Initialize(Application);
 
             var cancelButton = overlay.FindViewById<Button>(Resource.Id.scan_button_cancel);
+            cancelButton.Click += (s, e) => ViewModel.StopScanning();
             cancelButton.Click += CancelButton_Click;
 
             var skipButton = overlay.FindViewById<Button>(Resource.Id.button_skip_scan);

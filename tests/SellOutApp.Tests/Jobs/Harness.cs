@@ -36,6 +36,7 @@ namespace SellOutApp.Tests.Jobs
             foreach (var arg in new[] { dll, "--urls", $"http://127.0.0.1:{KonnectorPort};http://127.0.0.1:{RmisPort}" }.Concat(options))
                 start.ArgumentList.Add(arg);
             process = Process.Start(start);
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => Dispose();
             process.OutputDataReceived += (_, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
             process.BeginOutputReadLine();
             var until = DateTime.Now.AddSeconds(30);

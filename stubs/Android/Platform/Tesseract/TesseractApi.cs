@@ -95,6 +95,8 @@ namespace Tesseract.Droid
                     RedirectStandardError = true,
                     UseShellExecute = false,
                 };
+                // One thread, as on the phone: OpenMP's threads would spin against the app's captures.
+                start.Environment["OMP_THREAD_LIMIT"] = "1";
                 foreach (var argument in new[] { image, "stdout", "--tessdata-dir", DataPath, "-l", language })
                     start.ArgumentList.Add(argument);
                 if (pageSegmentationMode.HasValue)

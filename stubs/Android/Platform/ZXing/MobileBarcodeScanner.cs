@@ -1,13 +1,13 @@
 // Stand-in for ZXing.Net.Mobile's Android MobileBarcodeScanner: ScanContinuously opens the scanner
 // screen (the camera with the custom overlay) on the device, decodes each camera frame with ZXing.Net
-// under the options and calls back with each Result on the UI thread; Cancel closes the screen.
-// Seam for the device: MobileBarcodeScanner.Showing (the open scanner screen, null when closed) and
-// ShowingChanged; the screen's views are its Overlay.
+// under the options and calls back with each Result on the scanner's own thread (not the UI thread;
+// the next frame waits for the handler); Cancel closes the screen.
+// Seam for the device: MobileBarcodeScanner.Showing (the open scanner screen, null when closed),
+// ShowingChanged and Handling (results being handled now); the screen's views are its Overlay.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
-using Android.OS;
 using Android.Views;
 using SkiaSharp;
 
@@ -23,6 +23,11 @@ namespace ZXing.Mobile
 
         /// <summary>Raised (on the thread that opened or closed it) when the scanner screen opens or closes.</summary>
         public static event EventHandler ShowingChanged;
+
+        static int handling;
+
+        /// <summary>How many results the app's handlers are working on now (the device waits for 0).</summary>
+        public static int Handling => Volatile.Read(ref handling);
 
         public View CustomOverlay { get; set; }
 
@@ -43,7 +48,6 @@ namespace ZXing.Mobile
             var stop = scanning = new CancellationTokenSource();
             Show(this);
             var reader = Options.CreateReader();
-            var context = SynchronizationContext.Current;
             Task.Run(async () =>
             {
                 await Task.Delay(Math.Max(0, Options.InitialDelayBeforeAnalyzingFrames), stop.Token);
@@ -53,11 +57,9 @@ namespace ZXing.Mobile
                     if (result != null && !stop.IsCancellationRequested)
                     {
                         LastText = result.Text;
-                        RunOnUiThread(context, () =>
-                        {
-                            if (!stop.IsCancellationRequested)
-                                scanHandler(result);
-                        });
+                        Interlocked.Increment(ref handling);
+                        try { scanHandler(result); }
+                        finally { Interlocked.Decrement(ref handling); }
                         await Task.Delay(Math.Max(1, Options.DelayBetweenContinuousScans), stop.Token);
                     }
                     else
@@ -79,14 +81,6 @@ namespace ZXing.Mobile
             using var pixels = frame.SKBitmap.Copy(SKColorType.Bgra8888);
             var source = new RGBLuminanceSource(pixels.Bytes, pixels.Width, pixels.Height, RGBLuminanceSource.BitmapFormat.BGRA32);
             return reader.Decode(source);
-        }
-
-        static void RunOnUiThread(SynchronizationContext context, Action action)
-        {
-            if (context != null)
-                context.Post(_ => action(), null);
-            else
-                Looper.Post(action);
         }
 
         public override void Cancel()

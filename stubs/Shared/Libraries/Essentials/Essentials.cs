@@ -185,11 +185,22 @@ namespace Xamarin.Essentials
     {
         /// <summary>
         /// The mail goes to a new folder in the device's outbox: message.txt (headers and body) and a copy
-        /// of each attachment as it is now.
+        /// of each attachment. As on Android, the mail app opens after the caller's current UI work, so an
+        /// attachment the caller still holds open is read once it is closed.
         /// </summary>
         public static Task ComposeAsync(EmailMessage message)
         {
             if (message == null) throw new ArgumentNullException(nameof(message));
+            var context = System.Threading.SynchronizationContext.Current;
+            if (context != null)
+                context.Post(_ => Compose(message), null);
+            else
+                Compose(message);
+            return Task.CompletedTask;
+        }
+
+        static void Compose(EmailMessage message)
+        {
             var folder = Path.Combine(DeviceHooks.OutboxFolder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff"));
             Directory.CreateDirectory(folder);
             var text = new StringBuilder();
@@ -206,7 +217,6 @@ namespace Xamarin.Essentials
             text.AppendLine(message.Body);
             File.WriteAllText(Path.Combine(folder, "message.txt"), text.ToString());
             DeviceHooks.OnMailComposed(message, folder);
-            return Task.CompletedTask;
         }
     }
 
