@@ -12,6 +12,13 @@ using SellOutApp.Device;
 
 namespace SellOutApp.Tests.Jobs
 {
+    /// <summary>A back office of a test class's own, stopped after the class.</summary>
+    public sealed class OwnBackOffice : IDisposable
+    {
+        public BackOffice Office { get; } = new BackOffice();
+        public void Dispose() => Office.Dispose();
+    }
+
     public sealed class BackOffice : IDisposable
     {
         static readonly Lazy<BackOffice> shared = new(() => new BackOffice());

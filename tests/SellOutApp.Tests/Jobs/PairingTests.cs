@@ -6,13 +6,6 @@ using Xunit;
 
 namespace SellOutApp.Tests.Jobs
 {
-    /// <summary>A back office of a test class's own, stopped after the class.</summary>
-    public sealed class OwnBackOffice : IDisposable
-    {
-        public BackOffice Office { get; } = new BackOffice();
-        public void Dispose() => Office.Dispose();
-    }
-
     [Collection("Device")]
     public class PairingTests : IClassFixture<OwnBackOffice>
     {
