@@ -557,8 +557,6 @@ namespace SellOutApp.Device
             View target;
             if (index is int item && views[0] is Spinner spinner)
                 return Pick(spinner, item);
-            if (index is int row && views[0] is ListView listView)
-                return listView.TapItem(row) ? null : $"error: {id} has no item {row} to tap";
             if (index is int position && views[0] is RecyclerView recycler)
             {
                 recycler.LayoutItems();

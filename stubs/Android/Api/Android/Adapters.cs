@@ -30,9 +30,8 @@ namespace Android.Widget
         View GetDropDownView(int position, View convertView, ViewGroup parent);
     }
 
-    public interface IListAdapter : IAdapter { }
 
-    public abstract class BaseAdapter : Java.Lang.Object, ISpinnerAdapter, IListAdapter
+    public abstract class BaseAdapter : Java.Lang.Object, ISpinnerAdapter
     {
         readonly List<DataSetObserver> observers = new List<DataSetObserver>();
 
@@ -143,11 +142,9 @@ namespace Android.Widget
         public virtual View SelectedView => null;
 
         public IOnItemSelectedListener OnItemSelectedListener { get; set; }
-        public IOnItemClickListener OnItemClickListener { get; set; }
 
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
         public event EventHandler<NothingSelectedEventArgs> NothingSelected;
-        public event EventHandler<ItemClickEventArgs> ItemClick;
 
         protected void FireItemSelected(int position)
         {
@@ -165,23 +162,10 @@ namespace Android.Widget
             }
         }
 
-        public bool PerformItemClick(View view, int position, long id)
-        {
-            var handled = false;
-            if (OnItemClickListener != null) { OnItemClickListener.OnItemClick(this, view, position, id); handled = true; }
-            if (ItemClick != null) { ItemClick(this, new ItemClickEventArgs(this, view, position, id)); handled = true; }
-            return handled;
-        }
-
         public interface IOnItemSelectedListener
         {
             void OnItemSelected(AdapterView parent, View view, int position, long id);
             void OnNothingSelected(AdapterView parent);
-        }
-
-        public interface IOnItemClickListener
-        {
-            void OnItemClick(AdapterView parent, View view, int position, long id);
         }
 
         public class ItemSelectedEventArgs : EventArgs
@@ -197,15 +181,6 @@ namespace Android.Widget
         {
             public NothingSelectedEventArgs(AdapterView parent) { Parent = parent; }
             public AdapterView Parent { get; }
-        }
-
-        public class ItemClickEventArgs : EventArgs
-        {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
         }
     }
 
@@ -311,58 +286,6 @@ namespace Android.Widget
             public Observer(Spinner owner) { this.owner = owner; }
             public override void OnChanged() => owner.DataChanged();
             public override void OnInvalidated() => owner.DataChanged();
-        }
-    }
-
-    /// <summary>A list: one child view per item, rebuilt when the data changes.</summary>
-    public class ListView : AdapterView
-    {
-        IListAdapter adapter;
-        readonly Observer observer;
-
-        public ListView(Context context) : base(context) { observer = new Observer(this); }
-        public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { observer = new Observer(this); }
-
-        public override IAdapter RawAdapter => adapter;
-
-        public virtual IListAdapter Adapter
-        {
-            get => adapter;
-            set
-            {
-                adapter?.UnregisterDataSetObserver(observer);
-                adapter = value;
-                adapter?.RegisterDataSetObserver(observer);
-                Refresh();
-            }
-        }
-
-        void Refresh()
-        {
-            RemoveAllViews();
-            if (adapter == null) return;
-            for (int i = 0; i < adapter.Count; i++)
-            {
-                var view = adapter.GetView(i, null, this);
-                if (view == null) continue;
-                (view.Parent as ViewGroup)?.RemoveView(view);
-                AddView(view);
-            }
-        }
-
-        /// <summary>The person taps item N.</summary>
-        public bool TapItem(int position)
-        {
-            if (!IsShown || !Enabled || position < 0 || position >= ChildCount) return false;
-            return PerformItemClick(GetChildAt(position), position, adapter.GetItemId(position));
-        }
-
-        sealed class Observer : DataSetObserver
-        {
-            readonly ListView owner;
-            public Observer(ListView owner) { this.owner = owner; }
-            public override void OnChanged() => owner.Refresh();
-            public override void OnInvalidated() => owner.Refresh();
         }
     }
 }

@@ -189,18 +189,6 @@ namespace Android.Widget
         public override string ToString() => base.ToString() + (Checked ? " [x]" : " [ ]");
     }
 
-    public class CheckBox : CompoundButton
-    {
-        public CheckBox(Context context) : base(context) { }
-        public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class Switch : CompoundButton
-    {
-        public Switch(Context context) : base(context) { }
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
     public class RadioButton : CompoundButton
     {
         public RadioButton(Context context) : base(context) { }
@@ -356,38 +344,6 @@ namespace Android.Widget
             public void RemoveRule(LayoutRules verb) => rules.Remove(verb);
             public IReadOnlyDictionary<LayoutRules, int> Rules => rules;
         }
-    }
-
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context) { }
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public void ScrollTo(int x, int y) { }
-        public bool FullScroll(FocusSearchDirection direction) => true;
-    }
-
-    public enum FocusSearchDirection { Backward = 1, Forward = 2, Left = 17, Up = 33, Right = 66, Down = 130 }
-
-    public class HorizontalScrollView : FrameLayout
-    {
-        public HorizontalScrollView(Context context) : base(context) { }
-        public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class Space : View
-    {
-        public Space(Context context) : base(context) { }
-        public Space(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class ProgressBar : View
-    {
-        public ProgressBar(Context context) : base(context) { }
-        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-        public int Progress { get; set; }
-        public int Max { get; set; } = 100;
-        public bool Indeterminate { get; set; } = true;
     }
 
     public class ImageView : View

@@ -69,8 +69,6 @@ namespace Android.Support.V7.Widget
         public int GetChildLayoutPosition(View child) => GetChildViewHolder(child)?.LayoutPosition ?? NoPosition;
         public ViewHolder FindViewHolderForAdapterPosition(int position) => holders.FirstOrDefault(h => h.AdapterPosition == position);
         public ViewHolder FindViewHolderForLayoutPosition(int position) => holders.FirstOrDefault(h => h.LayoutPosition == position);
-        public void ScrollToPosition(int position) { }
-        public void SmoothScrollToPosition(int position) { }
 
         public override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height) => new LayoutParams(width, height);
 
@@ -189,7 +187,6 @@ namespace Android.Support.V7.Widget
             public int ItemCount => RecyclerView?.GetAdapter()?.ItemCount ?? 0;
             public virtual bool CanScrollVertically() => false;
             public virtual bool CanScrollHorizontally() => false;
-            public virtual void ScrollToPosition(int position) { }
         }
 
         public abstract class ItemDecoration : Java.Lang.Object
