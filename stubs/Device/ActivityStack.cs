@@ -70,7 +70,8 @@ namespace SellOutApp.Device
             }
             else
             {
-                var existing = stack.LastOrDefault(a => a.GetType() == type);
+                // As on Android, a finishing instance is not reused: the start makes a new one.
+                var existing = stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
                 if (existing != null && (flags.HasFlag(ActivityFlags.ClearTop) || launchMode is LaunchMode.SingleTask or LaunchMode.SingleInstance))
                 {
                     foreach (var above in stack.Skip(stack.IndexOf(existing) + 1).Reverse().ToList())
@@ -82,7 +83,7 @@ namespace SellOutApp.Device
                     }
                     Destroy(existing);
                 }
-                else if (Top != null && Top.GetType() == type && singleTop)
+                else if (Top != null && Top.GetType() == type && singleTop && !Top.IsFinishing)
                 {
                     DeliverNewIntent(Top, intent);
                     return;
@@ -121,7 +122,8 @@ namespace SellOutApp.Device
                 Pause(activity);
             activity.Intent = intent;
             activity.PerformNewIntent(intent);
-            Bring(activity);
+            if (!activity.IsFinishing)
+                Bring(activity);
         }
 
         /// <summary>Makes the activity (now the top) visible and resumed.</summary>
@@ -149,8 +151,9 @@ namespace SellOutApp.Device
             if (wasTop)
                 Pause(activity);
             stack.Remove(activity);
-            if (wasTop && Top != null && !InBackground)
-                Bring(Top);
+            // The one below comes back after starts already asked for (a finishing activity may start another).
+            if (wasTop)
+                ui.Post(_ => { if (Top != null && !InBackground) Bring(Top); }, null);
             Destroy(activity);
             if (stack.Count == 0)
                 Happened?.Invoke("the app closed (no activity left)");

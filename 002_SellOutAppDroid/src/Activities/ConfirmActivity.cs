@@ -3,6 +3,7 @@ using System.Linq;
 using System.Timers;
 using Acr.UserDialogs;
 using Android.App;
+using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Text;
@@ -21,8 +22,8 @@ using SellOutApp.Droid.Activities.Base;
 namespace SellOutApp.Droid.Activities
 {
     /// <summary>
-    /// Portrait, with SingleTask so repeated launches reuse this instance instead of stacking new
-    /// ones.
+    /// Portrait, with SingleTask so repeated launches do not stack new instances: a launch that
+    /// reaches this instance again finishes it and starts a new one, which shows the new request.
     /// </summary>
     [Activity(ScreenOrientation = ScreenOrientation.Portrait, Theme = "@style/CustomAppTheme", LaunchMode = Android.Content.PM.LaunchMode.SingleTask)]
     public class ConfirmActivity : BaseApplicationMvxActivity<ConfirmViewModel>, View.IOnTouchListener
@@ -148,6 +149,14 @@ namespace SellOutApp.Droid.Activities
         protected override int LayoutId => Resource.Layout.activity_confirm;
 
         #region overrides
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            // MvvmCross loads no view model on a new intent: the new instance loads it from the intent.
+            Finish();
+            StartActivity(intent);
+        }
+
         protected override void OnResume()
         {
             base.OnResume();

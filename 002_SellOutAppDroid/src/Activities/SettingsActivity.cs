@@ -14,6 +14,10 @@ using DividerItemDecoration = SellOutApp.Droid.Helpers.DividerItemDecoration;
 
 namespace SellOutApp.Droid.Activities
 {
+    /// <summary>
+    /// SingleTask: a launch that reaches this instance again finishes it and starts a new one,
+    /// which shows the new request.
+    /// </summary>
     [Activity(Theme = "@style/CustomAppTheme", LaunchMode = LaunchMode.SingleTask, ScreenOrientation = ScreenOrientation.Portrait)]
     public class SettingsActivity : BaseApplicationMvxActivity<SettingsViewModel>
     {
@@ -37,6 +41,14 @@ namespace SellOutApp.Droid.Activities
 
             var layoutManager = new LinearLayoutManager(this);
             recyclerView.SetLayoutManager(layoutManager);
+        }
+
+        protected override void OnNewIntent(Android.Content.Intent intent)
+        {
+            base.OnNewIntent(intent);
+            // MvvmCross loads no view model on a new intent: the new instance loads it from the intent.
+            Finish();
+            StartActivity(intent);
         }
 
         protected override void OnResume()

@@ -1,7 +1,6 @@
 // Job "the history of sales" (issue 11): records queued offline on Confirm, then sent from the
 // history (SummaryActivity) once the network is back; one is refused, deleted, and the export mailed.
 using System.Text.RegularExpressions;
-using SellOutApp.Device;
 using Xunit;
 
 namespace SellOutApp.Tests.Jobs
@@ -12,12 +11,10 @@ namespace SellOutApp.Tests.Jobs
         /// <summary>
         /// One sale of brand 003 through the card flow (card id typed on skip, datamatrix skipped, a
         /// picture), its reference looked up online, then the serial typed and Confirm tapped offline:
-        /// the record is added to pending. A fresh device each time: the app's single-task screens
-        /// would otherwise come back with the previous sale's view models.
+        /// the record is added to pending and Home comes back for the next sale.
         /// </summary>
-        static void QueueSale(string config, string dataDir, string card, bool cardOffline, string serial)
+        static void QueueSale(SellOutApp.Device.Device device, string card, bool cardOffline, string serial)
         {
-            using var device = Restart(config, dataDir);
             foreach (var command in new[]
             {
                 "network " + (cardOffline ? "off" : "on"), "tap scan_button", "tap skipButton", "dialog " + card,
@@ -32,14 +29,6 @@ namespace SellOutApp.Tests.Jobs
             }
         }
 
-        /// <summary>The app started again on the same data: it opens on Home.</summary>
-        static SellOutApp.Device.Device Restart(string config, string dataDir)
-        {
-            var device = SellOutApp.Device.Device.Start(new DeviceOptions { ConfigFile = config, DataDir = dataDir });
-            WaitForHome(device);
-            return device;
-        }
-
         static void WaitForHome(SellOutApp.Device.Device device)
         {
             for (var i = 0; i < 50 && !device.Screen().Contains("screen: HomeActivity"); i++)
@@ -50,18 +39,12 @@ namespace SellOutApp.Tests.Jobs
         public void Two_queued_records_are_synced_one_is_refused_deleted_and_the_export_mailed()
         {
             var office = BackOffice.Shared;
-            var config = office.Config("003");
-            string dataDir;
-            using (var paired = office.PairedDevice(103))
-            {
-                WaitForHome(paired);
-                dataDir = paired.DataDir;
-            }
-            QueueSale(config, dataDir, "LGC711000001", false, "58711001"); // card checked at the scan: ready to send
-            QueueSale(config, dataDir, "LGC711000002", true, "58711002");  // card to check before sending
-            QueueSale(config, dataDir, "LGC711000404", true, "58711404");  // a card the back office does not know
+            using var device = office.PairedDevice(103);
+            WaitForHome(device);
+            QueueSale(device, "LGC711000001", false, "58711001"); // card checked at the scan: ready to send
+            QueueSale(device, "LGC711000002", true, "58711002");  // card to check before sending
+            QueueSale(device, "LGC711000404", true, "58711404");  // a card the back office does not know
 
-            using var device = Restart(config, dataDir);
             device.Run("network off");
             device.Run("tap home_summary_button");
             var offline = device.Screen();

@@ -1,8 +1,10 @@
 // Job "settings" (issue 12): every row of SettingsActivity once: the user, clear history, pair
-// another shop, terms of use and privacy notice, then unpair one of two shops and the last.
+// another shop (Settings reached again shows it), terms of use and privacy notice, then unpair one
+// of two shops and the last.
 using MvvmCross;
 using SellOutApp.Core.Model;
 using SellOutApp.Core.Repository;
+using SellOutApp.Device;
 using Xunit;
 using static SellOutApp.Tests.Jobs.PairingTests;
 
@@ -17,7 +19,11 @@ namespace SellOutApp.Tests.Jobs
         [Fact]
         public void EveryRowOnceThenUnpairingTheLastShopLandsOnLogin()
         {
-            using var device = office.PairedDevice(103);
+            string dataDir;
+            using (var paired = office.PairedDevice(103))
+                dataDir = paired.DataDir;
+            // Started again: Home is the first screen, so Settings is still under it when reached again.
+            using var device = SellOutApp.Device.Device.Start(new DeviceOptions { ConfigFile = office.Config("003"), DataDir = dataDir });
             Until(device, "screen: HomeActivity");
             var records = Mvx.IoCProvider.Resolve<ISellOutDataRepository>();
             records.Save(new SellOutData { TransactionId = "sent-1", SyncStatus = SyncStatus.Sent }).Wait();

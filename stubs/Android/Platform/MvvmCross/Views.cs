@@ -88,13 +88,6 @@ namespace MvvmCross.Platforms.Android.Views
             return Mvx.IoCProvider.Resolve<IMvxApplication>().FindViewModelLocator(request).Load(ViewModelType, null, null, null);
         }
 
-        protected override void OnNewIntent(Intent intent)
-        {
-            base.OnNewIntent(intent);
-            // The reused activity keeps its view model; the one loaded for the new intent is dropped.
-            MvxAndroidViewPresenter.TakeRequest(intent?.GetStringExtra(MvxAndroidViewPresenter.RequestKeyExtra));
-        }
-
         public override void SetContentView(int layoutResID) => SetContentView(this.BindingInflate(layoutResID, null));
 
         public override void SetContentView(View view)
