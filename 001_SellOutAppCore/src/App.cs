@@ -57,7 +57,7 @@ namespace SellOutApp.Core
             Mvx.IoCProvider.RegisterType<IUnleashContextProvider, FeatureToggleContextProvider>();
 
 
-            Mvx.IoCProvider.RegisterType<IUnleash>(() =>
+            Mvx.IoCProvider.RegisterSingleton<IUnleash>(() =>
             {
                 var context = Mvx.IoCProvider.Resolve<IUnleashContextProvider>();
                 return new DefaultUnleash(new UnleashSettings()

@@ -61,8 +61,9 @@ namespace SellOutApp.Core.Repository
         {
             var shops = GetShops();
             shops.Add(shop);
-            // Not awaited; two Save calls close together can overwrite each other's list.
-            Task.Run(() => _storageRepository.SaveAsync(key: KEY_shopsList, value: shops));
+            // Waits for the write, so the next Save or GetShops reads this list and a failed write
+            // reaches the caller.
+            Task.Run(() => _storageRepository.SaveAsync(key: KEY_shopsList, value: shops)).Wait();
         }
 
         public async Task Update(IEnumerable<Shop> shops)

@@ -18,16 +18,17 @@ namespace SellOutApp.Core.Repository
         }
 
         /// <summary>
-        /// async void: callers cannot await the write or observe its failure.
+        /// Blocks until the write is done, so a read right after gets the new token and a failed
+        /// write reaches the caller.
         /// </summary>
-        public async void SaveDeviceToken(DeviceTokenDTO deviceToken)
+        public void SaveDeviceToken(DeviceTokenDTO deviceToken)
         {
-            await _storageRepository.SaveAsync(KEY_tokenDevice, deviceToken);
+            Task.Run(() => _storageRepository.SaveAsync(KEY_tokenDevice, deviceToken)).Wait();
         }
 
-        public async void SaveToken(TokenDTO token)
+        public void SaveToken(TokenDTO token)
         {
-            await _storageRepository.SaveAsync(KEY_token, token);
+            Task.Run(() => _storageRepository.SaveAsync(KEY_token, token)).Wait();
         }
 
         /// <summary>
@@ -67,8 +68,8 @@ namespace SellOutApp.Core.Repository
         }
 
         /// <summary>
-        /// Both deletes are started and not awaited, so tokens may still be cached when this
-        /// returns, and their failures never reach the catch below.
+        /// Both deletes are waited for, so no token is cached when this returns, and their
+        /// failures reach the catch below.
         /// </summary>
         public void ClearAllTokens()
         {
@@ -78,12 +79,12 @@ namespace SellOutApp.Core.Repository
                 Task.Run(() =>
                 {
                     return _storageRepository.DeleteAllAsync<TokenDTO>();
-                });
+                }).Wait();
 
                 Task.Run(() =>
                 {
                     return _storageRepository.DeleteAllAsync<DeviceTokenDTO>();
-                });
+                }).Wait();
             }
             catch (Exception ex)
             {

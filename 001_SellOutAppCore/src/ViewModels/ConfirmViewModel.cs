@@ -366,8 +366,9 @@ namespace SellOutApp.Core.ViewModels
                 {
                     return;
                 }
-                // Uses the brand code found by the reference lookup. If there was no lookup it may
-                // be null, and then this check fails.
+                // Uses the brand code found by the reference lookup; without a lookup (offline), the
+                // brand code of the reference or EAN.
+                watchBrandCode = watchBrandCode ?? SettingsWrapper.BrandCodeForEanOrReference(ReferenceOrEan);
                 var relatedBrandShop = _shopRepository.GetRelatedBrandShop(_confirmData.SelectedShop, watchBrandCode);
                 if (relatedBrandShop == null)
                 {
@@ -405,10 +406,10 @@ namespace SellOutApp.Core.ViewModels
                 }
                 else
                 {
-                    // Assumes every error body is a JSON list. Other content throws and ends up in
-                    // the generic catch.
+                    // Reads the error body as a JSON list; an empty body gives none. Other content
+                    // throws and ends up in the generic catch.
                     List<TransactionalDataErrorDto> dtoList = JsonConvert.DeserializeObject<List<TransactionalDataErrorDto>>(await result.Content.ReadAsStringAsync());
-                    if (dtoList.Count > 0)
+                    if (dtoList?.Count > 0)
                     { 
                         StringBuilder errors = new StringBuilder();
                         errors.AppendLine($"RMIS returned {dtoList.Count} error(s) when posting sellout:");

@@ -36,9 +36,9 @@ namespace SellOutApp.Core.ViewModels
                 return;
             }
 
-            // Drops the first character of the reference; on a null Reference this throws rather
-            // than yielding null, since only Datamatrix is null-checked.
-            WatchRefResult = shopUserData.Datamatrix?.Reference.Remove(0, 1);
+            // Drops the first character of the reference; a missing or empty reference gives null,
+            // which becomes an empty string below.
+            WatchRefResult = string.IsNullOrEmpty(shopUserData.Datamatrix?.Reference) ? null : shopUserData.Datamatrix.Reference.Remove(0, 1);
             WatchNumberResult = shopUserData.Datamatrix?.SerialNumber;
             LastScannedImage = data;
             WarrantyCardNumber = shopUserData.QRCode?.Code;

@@ -112,6 +112,8 @@ namespace SellOutApp.Core.ViewModels
             }
             catch (Exception)
             {
+                // An unreadable code leaves the scanner running for the next read.
+                IsProcessing = false;
             }
         }
 

@@ -138,12 +138,14 @@ namespace SellOutApp.Core.ViewModels
         {
             base.ViewAppearing();
 
-            // Results are cleared on every appearance, so returning to this screen requires a
-            // fresh scan before confirming.
+            // Results and their read counts are cleared on every appearance, so returning to this
+            // screen requires a fresh scan before confirming.
             WatchRefResult = string.Empty;
             WatchNumberResult = string.Empty;
             WatchNumberResultFound = false;
             WatchRefResultFound = false;
+            RefConsecutiveScans = 0;
+            WatchNumberConsecutiveScans = 0;
 
             IsSkipScanButtonHidden = true;
 

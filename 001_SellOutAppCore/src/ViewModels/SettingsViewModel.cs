@@ -211,7 +211,7 @@ namespace SellOutApp.Core.ViewModels
                     // When no stored shop of an authorized brand remains, the device tokens are
                     // cleared and the user is sent back to login; otherwise the list is rebuilt
                     // from the server.
-                    if (_shopRepository.GetShops().Where(s => SettingsWrapper.BrandCodesAuthorized.Contains(s?.Brand.Code)).Count() == 0)
+                    if (_shopRepository.GetShops().Where(s => SettingsWrapper.BrandCodesAuthorized.Contains(s?.Brand?.Code)).Count() == 0)
                     {
                         _tokenRepository.ClearAllTokens();
                         await Navigate<LoginViewModel>();

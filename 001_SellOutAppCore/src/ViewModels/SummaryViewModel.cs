@@ -131,14 +131,13 @@ namespace SellOutApp.Core.ViewModels
             if (withValidityCheck)
             {
                 IsLoading = true;
-                // The async lambda given to ForEach is not awaited, so IsLoading goes false before
-                // the checks end and the list below is built from the repository state read
-                // earlier.
-                sellouts.Where(item => item.SyncStatus == SyncStatus.PendingValidation).ToList().ForEach(async item =>
+                // The checks are awaited, so the list below is built from the sell-outs with the
+                // statuses the checks gave them.
+                await Task.WhenAll(sellouts.Where(item => item.SyncStatus == SyncStatus.PendingValidation).ToList().Select(async item =>
                 {
                     item.SyncStatus = SyncStatus.Syncing;
                     await CheckValidity(item);
-                });
+                }));
                 IsLoading = false;
             }
 
@@ -293,11 +292,11 @@ namespace SellOutApp.Core.ViewModels
                     return SyncStatus.Sent;
                 }
 
-                // Any failed response is read as an error list; a body that is not such a list
-                // throws and ends up as ErrorGeneric in the catch below.
+                // Any failed response is read as an error list; an empty body gives none, and a
+                // body that is not such a list throws and ends up as ErrorGeneric in the catch below.
                 var errorList = JsonConvert.DeserializeObject<List<TransactionalDataErrorDto>>(await result.Content.ReadAsStringAsync());
 
-                if (errorList.Count > 0)
+                if (errorList?.Count > 0)
                 {
                     var error = new StringBuilder();
                     error.AppendLine($"RMIS returned {errorList.Count} error(s) when posting sellout:");

@@ -49,6 +49,19 @@ namespace SellOutApp.Tests.Core
         }
 
         [Fact]
+        public void Tokens_are_saved_and_cleared_when_the_call_returns()
+        {
+            var tokens = new TokenRepository(new MemoryStorageRepository { WriteDelay = 50 });
+
+            tokens.SaveToken(new TokenDTO { AccessToken = "old" });
+            tokens.SaveDeviceToken(new DeviceTokenDTO { Id = 7 });
+            Assert.Equal(("old", 7), (tokens.GetToken()?.AccessToken, tokens.GetDeviceToken()?.Id));
+
+            tokens.ClearAllTokens();
+            Assert.Equal((null, null), (tokens.GetToken(), tokens.GetDeviceToken()));
+        }
+
+        [Fact]
         public async Task An_expired_token_is_refreshed_stored_and_sent_as_bearer()
         {
             var (service, tokens, backOffice) = Service();

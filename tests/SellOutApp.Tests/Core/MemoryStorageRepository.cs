@@ -6,16 +6,19 @@ namespace SellOutApp.Tests.Core
     /// <summary>
     /// IStorageRepository in memory, like the blob cache: one JSON value per key, tagged with the
     /// type it was saved as (for the all-of-a-type calls), so every load gives new instances.
-    /// A missing key fails with KeyNotFoundException.
+    /// A missing key fails with KeyNotFoundException. Writes and deletes take WriteDelay ms, as a
+    /// store on a busy phone may.
     /// </summary>
     public class MemoryStorageRepository : IStorageRepository
     {
         readonly Dictionary<string, (Type Type, string Json)> _items = new();
 
-        public Task SaveAsync<T>(string key, T value)
+        public int WriteDelay { get; set; }
+
+        public async Task SaveAsync<T>(string key, T value)
         {
+            await Task.Delay(WriteDelay);
             lock (_items) _items[key] = (typeof(T), JsonConvert.SerializeObject(value));
-            return Task.CompletedTask;
         }
 
         public Task<T> LoadAsync<T>(string key)
@@ -39,11 +42,11 @@ namespace SellOutApp.Tests.Core
             foreach (var key in keys) await DeleteAsync<T>(key);
         }
 
-        public Task DeleteAllAsync<T>()
+        public async Task DeleteAllAsync<T>()
         {
+            await Task.Delay(WriteDelay);
             lock (_items)
                 foreach (var k in _items.Where(i => i.Value.Type == typeof(T)).Select(i => i.Key).ToList()) _items.Remove(k);
-            return Task.CompletedTask;
         }
 
         public Task<IEnumerable<T>> GetAllAsync<T>()

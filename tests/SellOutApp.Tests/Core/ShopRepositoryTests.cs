@@ -32,6 +32,17 @@ namespace SellOutApp.Tests.Core
         }
 
         [Fact]
+        public void Shops_saved_one_after_another_are_all_stored_when_Save_returns()
+        {
+            var repository = new ShopRepository(new MemoryStorageRepository { WriteDelay = 50 });
+
+            repository.Save(Group001);
+            repository.Save(Group003);
+
+            Assert.Equal(new[] { Group001, Group003 }, repository.GetShops());
+        }
+
+        [Fact]
         public async Task GetRelatedBrandShop_finds_the_shop_of_the_brand_in_the_same_group_only()
         {
             var (_, repository) = await Stored(Group001, Group003, Alone003, Alone001);

@@ -117,5 +117,32 @@ namespace SellOutApp.Tests.Core
             Assert.Equal((SyncStatus.Pending, 1), (synced["return"].SyncStatus, synced["return"].Quantity));
             Assert.Equal((SyncStatus.ErrorNotAuthorized, 1), (synced["other"].SyncStatus, synced["other"].Quantity));
         }
+
+        [Fact]
+        public async Task Without_a_token_the_upload_is_refused_as_not_authorised()
+        {
+            var tokens = Mvx.IoCProvider.Resolve<ITokenRepository>();
+            var (token, deviceToken) = (tokens.GetToken(), tokens.GetDeviceToken());
+            var sellOut = Record("notoken", "003", "L37424766", "58324761");
+            sellOut.SyncStatus = SyncStatus.Pending;
+            var status = SyncStatus.Pending;
+            tokens.ClearAllTokens();
+            try
+            {
+                await OnUi(async () =>
+                {
+                    var summary = Mvx.IoCProvider.IoCConstruct<SummaryViewModel>();
+                    summary.Prepare(new ShopUserData { DeviceTokenId = deviceToken.Id.ToString() });
+                    status = await summary.SynchronisePendingUpload(sellOut);
+                });
+            }
+            finally
+            {
+                tokens.SaveToken(token);
+                tokens.SaveDeviceToken(deviceToken);
+            }
+
+            Assert.Equal(SyncStatus.ErrorNotAuthorized, status);
+        }
     }
 }

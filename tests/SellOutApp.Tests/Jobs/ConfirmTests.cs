@@ -26,14 +26,15 @@ namespace SellOutApp.Tests.Jobs
             => string.Concat(commands.Select(device.Run));
 
         /// <summary>From Home to Confirm by the QR flow: the card's QR code (online, the back office knows
-        /// its watch), or offline the card unchecked and then the watch's datamatrix.</summary>
+        /// its watch), or offline the card unchecked, the watch's datamatrix and Confirm (no reference
+        /// lookup).</summary>
         static string ToConfirm(SellOutApp.Device.Device device, bool offlineCard = false)
         {
             // Home may still be loading its shops (a loading dialog): a moment first.
             var said = Run(device, "wait 1000", "location 46.2044 6.1432", offlineCard ? "network off" : "",
                 "tap scan_button", "code QR_CODE https://warranty.example.com/card?code=LGC847261930",
                 offlineCard ? "code DATA_MATRIX 0107612356742478215832476102<GS>240L37424766" : "",
-                "network on", "tap take_pictures_button", "wait 1500");
+                "tap take_pictures_button", "wait 1500");
             var screen = device.Screen();
             Assert.True(said == "", said + screen);
             return screen;
@@ -78,6 +79,21 @@ namespace SellOutApp.Tests.Jobs
             Assert.Contains("screen: HomeActivity", screen);
             Assert.Contains("The return was recorded.", screen);
             Assert.Contains("return #", office.Output);
+
+            // The access token has expired and the back office no longer knows the refresh token: the
+            // refusal, with no error list, still offers to keep the sale.
+            Run(device, "dialog ok");
+            ToConfirm(device);
+            var tokens = Mvx.IoCProvider.Resolve<ITokenRepository>();
+            var deviceToken = tokens.GetDeviceToken();
+            deviceToken.RefreshToken = "forgotten";
+            tokens.SaveDeviceToken(deviceToken);
+            tokens.SaveToken(new SellOutApp.Core.Services.Konnector.DTO.TokenDTO { AccessToken = "old", RefreshToken = "forgotten", ExpireDate = DateTime.Now.AddMinutes(-1) });
+            var posted = office.Output.Split("manage-sellout").Length;
+            Run(device, "tap confim_button_confirm", "wait 500");
+            Assert.Contains("Do you want to keep the record and send it later?", device.Screen());
+            Assert.Contains("/api/token/device/refresh -> 401", office.Output);
+            Assert.Equal(posted, office.Output.Split("manage-sellout").Length);
         }
 
         [Theory]
@@ -89,7 +105,8 @@ namespace SellOutApp.Tests.Jobs
             var posted = office.Output.Split("manage-sellout").Length;
 
             ToConfirm(device, offlineCard);
-            // Offline at confirm; or online, but the card could not be checked while scanning.
+            // Offline at confirm; or offline since the card, which could not be checked while scanning,
+            // and with no reference lookup the brand is the reference's.
             Run(device, offlineCard ? "" : "network off", "tap confim_button_confirm", "wait 500");
             Assert.Contains("Do you want to keep the record and send it later?", device.Screen());
             Run(device, "dialog Add to pending", "wait 800", "network on");

@@ -82,6 +82,16 @@ namespace SellOutApp.Tests.Jobs
         }
 
         [Fact]
+        public void AnUnreadableCodeIsPassedOverAndTheShopsCodeOpensTheForm()
+        {
+            using var device = SellOutApp.Device.Device.Start(new SellOutApp.Device.DeviceOptions { ConfigFile = office.Config() });
+            foreach (var command in office.PairingScript(103).Take(3).Append("code QR_CODE not a pairing code").Append("code QR_CODE " + office.Qr[103]))
+                Assert.Equal("", device.Run(command));
+
+            Assert.Contains("screen: LoginFormActivity", Until(device, "screen: LoginFormActivity"));
+        }
+
+        [Fact]
         public void ClosedShopIsAnsweredDoesNotExistAndAFreshPhoneGoesBackToLogin()
         {
             using var device = SellOutApp.Device.Device.Start(new SellOutApp.Device.DeviceOptions { ConfigFile = office.Config() });

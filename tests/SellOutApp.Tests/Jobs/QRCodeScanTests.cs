@@ -27,8 +27,10 @@ namespace SellOutApp.Tests.Jobs
             return Front(PairingTests.Until(device, s => Front(s).Contains(text) && !Front(s).Contains("dialog: ProgressDialog")));
         }
 
-        [Fact]
-        public void BlankCardThenDatamatrixThenPictureOpensConfirm()
+        [Theory]
+        [InlineData("0107612356742478" + "2158324761<GS>240L37424766", "L37424766")]
+        [InlineData("0107612356742478" + "2158324761", "L")] // no reference in the datamatrix: typed on Confirm
+        public void BlankCardThenDatamatrixThenPictureOpensConfirm(string datamatrix, string reference)
         {
             using var device = office.PairedDevice(103);
             var picture = Path.Combine(Path.GetTempPath(), $"card-{Guid.NewGuid():N}.jpg");
@@ -42,13 +44,13 @@ namespace SellOutApp.Tests.Jobs
             Assert.Contains("qrcode_card_brand_003 ImageView image (none) invisible", datamatrixStep);
             Assert.Contains("api/warrantyCheck/003/LGC593018274 -> 200", office.Output);
 
-            Assert.Equal("", device.Run("code DATA_MATRIX 0107612356742478" + "2158324761<GS>240L37424766"));
+            Assert.Equal("", device.Run("code DATA_MATRIX " + datamatrix));
             Until(device, "screen: PictureActivity");
             Assert.Equal("", device.Run("camera " + picture));
             Assert.Equal("", device.Run("tap take_pictures_button"));
 
             var confirm = Until(device, "screen: ConfirmActivity");
-            Assert.Contains("confirm_textfield_reference EditText \"L37424766\"", confirm);
+            Assert.Contains($"confirm_textfield_reference EditText \"{reference}\"", confirm);
             Assert.Contains("confirm_textfield_serialnumber EditText \"58324761\"", confirm);
             Assert.Contains("edittext_cardId EditText \"LGC593018274\"", confirm);
         }
