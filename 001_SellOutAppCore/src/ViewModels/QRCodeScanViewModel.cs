@@ -192,8 +192,9 @@ namespace SellOutApp.Core.ViewModels
             {
                 var barcodeFormats = new List<BarcodeFormat>() { BarcodeFormat.DATA_MATRIX };
 
-                // Hamilton scans only datamatrix codes, so QR codes are not decoded for it.
-                if (SettingsWrapper.Brand != Brand.Hamilton)
+                // Dralalin and Hamilton scan only datamatrix codes, so QR codes are not decoded for
+                // them.
+                if (SettingsWrapper.Brand != Brand.Dralalin && SettingsWrapper.Brand != Brand.Hamilton)
                 {
                     barcodeFormats.Add(BarcodeFormat.QR_CODE);
                 }

@@ -360,7 +360,7 @@ namespace SellOutApp.Core.ViewModels
             /*NOTE: Insights - scan success*/
             Analytics.TrackEvent(EventConstants.ScanSuccessEvent, new Dictionary<string, string>
             {
-                { EventConstants.ScanTimeEvent, duration.Seconds.ToString() }
+                { EventConstants.ScanTimeEvent, ((int)duration.TotalSeconds).ToString() }
             });
 
             var confirmData = new ConfirmData()
