@@ -675,6 +675,7 @@ namespace SellOutApp.Device
                 Console.Error.WriteLine("[device] on switching off: " + e.Message);
             }
             Android.Hardware.Camera.FrameSource = null;
+            Android.Hardware.Camera.ReleaseAll();
             DeviceHooks.RequestPermission = null;
             Toast.Shown -= OnToast;
             MobileBarcodeScanner.ShowingChanged -= OnScannerShowingChanged;

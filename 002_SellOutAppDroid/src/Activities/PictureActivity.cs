@@ -106,8 +106,8 @@ namespace SellOutApp.Droid.Activities
 
         public void OnSurfaceTextureAvailable(Android.Graphics.SurfaceTexture surface, int width, int height)
         {
-            // Notifies us that the camera is initialised
-            camera = Android.Hardware.Camera.Open();
+            // Notifies us that the preview surface is ready; the camera OnResume opened previews on it
+            camera = camera ?? Android.Hardware.Camera.Open();
             camera.SetDisplayOrientation(90);
 
             var previewSize = camera.GetParameters().PreviewSize;

@@ -34,9 +34,22 @@ namespace Android.Hardware
 
         Camera() { }
 
+        /// <summary>The camera open and not yet released: as on Android, it refuses another Open.</summary>
+        static Camera open;
+
         public static int NumberOfCameras => 1;
-        public static Camera Open() => new Camera();
-        public static Camera Open(int cameraId) => new Camera();
+        public static Camera Open() => Open(0);
+        public static Camera Open(int cameraId)
+        {
+            lock (typeof(Camera))
+            {
+                if (open != null) throw new Java.Lang.RuntimeException("Fail to connect to camera service");
+                return open = new Camera();
+            }
+        }
+
+        /// <summary>The phone switched off: the camera is free again.</summary>
+        public static void ReleaseAll() { lock (typeof(Camera)) open = null; }
 
         public bool IsPreviewing { get; private set; }
         public bool IsReleased { get; private set; }
@@ -49,7 +62,12 @@ namespace Android.Hardware
         public void SetDisplayOrientation(int degrees) => DisplayOrientation = degrees;
         public void StartPreview() { CheckReleased(); IsPreviewing = true; }
         public void StopPreview() => IsPreviewing = false;
-        public void Release() { IsReleased = true; IsPreviewing = false; }
+        public void Release()
+        {
+            IsReleased = true;
+            IsPreviewing = false;
+            lock (typeof(Camera)) if (open == this) open = null;
+        }
         public void CancelAutoFocus() { }
 
         void CheckReleased()
