@@ -70,8 +70,8 @@ namespace SellOutApp.Droid.Activities
         {
             base.OnResume();
 
-            // Opens the default camera on every resume; OnPause stops the preview but does not
-            // release the camera.
+            // Opens the default camera on every resume; OnPause stops the preview and releases the
+            // camera.
             camera = Android.Hardware.Camera.Open();
             var parameters = camera.GetParameters();
             // Continuous video focus keeps the engraved text sharp without triggering an autofocus
@@ -161,6 +161,7 @@ namespace SellOutApp.Droid.Activities
             timer.Elapsed -= CaptureImage;
             timer.Stop();
             camera.StopPreview();
+            camera.Release();
         }
         #endregion
 

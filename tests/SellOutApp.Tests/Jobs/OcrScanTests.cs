@@ -54,5 +54,13 @@ namespace SellOutApp.Tests.Jobs
             Assert.Contains("confirm_textfield_reference EditText \"O\"", confirm);
             Assert.Contains("confirm_textfield_serialnumber EditText \"\"", confirm);
         }
+
+        [Fact]
+        public void BackToHomeAndIntoTheScanAgainStillReads()
+        {
+            var screens = Screens("back", "tap scan_button", $"dialog {Text("Home.Ocr")}", "ocr 21030422001001 84512367", "wait 15000", "screen");
+
+            Assert.Contains("confirm_textfield_serialnumber EditText \"84512367\"", screens[1]);
+        }
     }
 }
