@@ -320,9 +320,12 @@ namespace SellOutApp.Droid.Activities
             if (ImageLogo != null && !string.IsNullOrEmpty(ViewModel.WatchBrandCode))
             {
                 // Header drawable is looked up by a name built from the brand code; an unknown
-                // code resolves to identifier 0.
-                var headerImage = ApplicationContext.GetDrawable(Resources.GetIdentifier("confirm_header_" + ViewModel.WatchBrandCode, "drawable", PackageName));
-                ImageLogo.SetImageDrawable(headerImage);
+                // code resolves to identifier 0, which has no drawable, and the header stays as it is.
+                var headerId = Resources.GetIdentifier("confirm_header_" + ViewModel.WatchBrandCode, "drawable", PackageName);
+                if (headerId != 0)
+                {
+                    ImageLogo.SetImageDrawable(ApplicationContext.GetDrawable(headerId));
+                }
             }
         }
         #endregion

@@ -33,8 +33,12 @@ namespace SellOutApp.Droid.Activities
                 case nameof(ViewModel.BrandCode):
                     // The logo drawable is found by name at runtime, for example brand code "003"
                     // looks up "brand_image_003". A code with no matching drawable gives an
-                    // identifier of 0.
-                    brandLogo.SetImageDrawable(ApplicationContext.GetDrawable(Resources.GetIdentifier("brand_image_" + ViewModel.BrandCode, "drawable", PackageName)));
+                    // identifier of 0, which has no drawable: the logo stays as it is.
+                    var logoId = Resources.GetIdentifier("brand_image_" + ViewModel.BrandCode, "drawable", PackageName);
+                    if (logoId != 0)
+                    {
+                        brandLogo.SetImageDrawable(ApplicationContext.GetDrawable(logoId));
+                    }
                     break;
                 case nameof(ViewModel.ImageBytes):
                     // The view model supplies raw image bytes, which are decoded into a drawable
