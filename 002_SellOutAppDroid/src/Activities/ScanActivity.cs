@@ -178,15 +178,16 @@ namespace SellOutApp.Droid.Activities
         /// <summary>
         /// Keeps the full frame for hand-over, then centres a 16:9 band and crops the scan window
         /// from it. Example: a 1920x1080 frame gives width 1920 and start 0; a 1440x1080 frame
-        /// gives width 1920 and a negative start.
+        /// gives width 1440, height 810 and top 135.
         /// </summary>
         private async Task ApplyImageFilter(Bitmap bitmap)
         {
             lastScannedImage = bitmap;
-            int width16by9 = (int)(bitmap.Height / 9.0f * 16.0f);
+            int width16by9 = Math.Min(bitmap.Width, (int)(bitmap.Height / 9.0f * 16.0f));
+            int height16by9 = Math.Min(bitmap.Height, (int)(bitmap.Width / 16.0f * 9.0f));
             int start16by9 = (int)((bitmap.Width - width16by9) / 2.0f);
 
-            using (var bitmap16by9 = Bitmap.CreateBitmap(bitmap, start16by9, 0, width16by9, bitmap.Height))
+            using (var bitmap16by9 = Bitmap.CreateBitmap(bitmap, start16by9, (bitmap.Height - height16by9) / 2, width16by9, height16by9))
             {
                 // we take into account our scan window's appearance, after switching it to 16:9 ratio.
                 float startX = 0.21205357142857144f;

@@ -1,6 +1,8 @@
 // Job "record a sale by OCR of the case back" (issue 9): brand 001 (child process) paired with shop
 // 101; Home's scan button, the action sheet's Ocr, ScanActivity reading printed lines in front of the
 // camera (reference line, number line), Confirm; and the skip button after 5 s.
+using SellOutApp.Device;
+using SkiaSharp;
 using Xunit;
 using static SellOutApp.Tests.Jobs.PairingTests;
 
@@ -59,6 +61,26 @@ namespace SellOutApp.Tests.Jobs
         public void BackToHomeAndIntoTheScanAgainStillReads()
         {
             var screens = Screens("back", "tap scan_button", $"dialog {Text("Home.Ocr")}", "ocr 21030422001001 84512367", "wait 15000", "screen");
+
+            Assert.Contains("confirm_textfield_serialnumber EditText \"84512367\"", screens[1]);
+        }
+
+        /// <summary>A 4:3 camera: the lines in the middle 16:9 band of its frame, as the screen shows it.</summary>
+        [Fact]
+        public void FourByThreeFrameIsReadToo()
+        {
+            var file = Path.Combine(Path.GetTempPath(), $"ocr-4by3-{Guid.NewGuid():N}.jpg");
+            using (var text = SKBitmap.Decode(CameraScene.Text("21030422001001", "84512367")))
+            using (var frame = new SKBitmap(1440, 1080))
+            {
+                using (var canvas = new SKCanvas(frame))
+                {
+                    canvas.Clear(SKColors.White);
+                    canvas.DrawBitmap(text, SKRect.Create(0, 135, 1440, 810));
+                }
+                File.WriteAllBytes(file, frame.Encode(SKEncodedImageFormat.Jpeg, 95).ToArray());
+            }
+            var screens = Screens("camera " + file, "wait 15000", "screen");
 
             Assert.Contains("confirm_textfield_serialnumber EditText \"84512367\"", screens[1]);
         }
