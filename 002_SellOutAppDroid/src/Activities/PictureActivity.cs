@@ -102,6 +102,10 @@ namespace SellOutApp.Droid.Activities
             base.OnPause();
             cancelButton.Click -= CancelButton_ClickAsync;
             takePictureButton.Click -= TakePictureButton_Click;
+            // Released on every pause, so the next resume can open it again.
+            camera.StopPreview();
+            camera.Release();
+            camera = null;
         }
 
         public void OnSurfaceTextureAvailable(Android.Graphics.SurfaceTexture surface, int width, int height)
@@ -148,8 +152,9 @@ namespace SellOutApp.Droid.Activities
         public bool OnSurfaceTextureDestroyed(Android.Graphics.SurfaceTexture surface)
         {
             // Notifies us whenever the camera is closed (eg, when leaving the activity)
-            camera.StopPreview();
-            camera.Release();
+            // OnPause has already released the camera when the activity is left.
+            camera?.StopPreview();
+            camera?.Release();
             // Returning true tells the framework the SurfaceTexture can be released now that the
             // camera no longer uses it.
             return true;
