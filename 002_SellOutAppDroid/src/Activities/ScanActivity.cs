@@ -34,6 +34,9 @@ namespace SellOutApp.Droid.Activities
 
         private Bitmap lastScannedImage;
 
+        /// <summary>Held while the last frame is replaced (the old one recycled) or handed over.</summary>
+        private readonly object frameLock = new object();
+
         private Timer timer;
 
         private Button skipButton;
@@ -111,7 +114,7 @@ namespace SellOutApp.Droid.Activities
                 // manual entry still has an image.
                 if (!ViewModel.IsSkipScanButtonHidden)
                 {
-                    ViewModel.LastScannedImage = CompressBitmapToByteArray(lastScannedImage);
+                    lock (frameLock) ViewModel.LastScannedImage = CompressBitmapToByteArray(lastScannedImage);
                 }
             }
 
@@ -124,7 +127,7 @@ namespace SellOutApp.Droid.Activities
                 {
                     timer.Stop();
 
-                    ViewModel.LastScannedImage = CompressBitmapToByteArray(lastScannedImage);
+                    lock (frameLock) ViewModel.LastScannedImage = CompressBitmapToByteArray(lastScannedImage);
                     ViewModel.NavigateCommand?.Execute();
 
                     camera.StopPreview();
@@ -140,7 +143,8 @@ namespace SellOutApp.Droid.Activities
         {
             using (var stream = new MemoryStream())
             {
-                ImageProcessingService.DownscaleToMaxAllowedDimension(bitmap).Compress(Bitmap.CompressFormat.Png, 100, stream);
+                using (var resized = ImageProcessingService.DownscaleToMaxAllowedDimension(bitmap))
+                    resized.Compress(Bitmap.CompressFormat.Png, 100, stream);
                 return stream.ToArray();
             }
         }
@@ -176,19 +180,24 @@ namespace SellOutApp.Droid.Activities
         }
 
         /// <summary>
-        /// Keeps the full frame for hand-over, then centres a 16:9 band and crops the scan window
-        /// from it. Example: a 1920x1080 frame gives width 1920 and start 0; a 1440x1080 frame
-        /// gives width 1440, height 810 and top 135.
+        /// Centres a 16:9 band, then keeps the full frame for hand-over (recycling the one it
+        /// replaces, whose band is cut) and crops the scan window from the band. Example: a
+        /// 1920x1080 frame gives width 1920 and start 0; a 1440x1080 frame gives width 1440,
+        /// height 810 and top 135.
         /// </summary>
         private async Task ApplyImageFilter(Bitmap bitmap)
         {
-            lastScannedImage = bitmap;
             int width16by9 = Math.Min(bitmap.Width, (int)(bitmap.Height / 9.0f * 16.0f));
             int height16by9 = Math.Min(bitmap.Height, (int)(bitmap.Width / 16.0f * 9.0f));
             int start16by9 = (int)((bitmap.Width - width16by9) / 2.0f);
 
             using (var bitmap16by9 = Bitmap.CreateBitmap(bitmap, start16by9, (bitmap.Height - height16by9) / 2, width16by9, height16by9))
             {
+                lock (frameLock)
+                {
+                    lastScannedImage?.Recycle();
+                    lastScannedImage = bitmap;
+                }
                 // we take into account our scan window's appearance, after switching it to 16:9 ratio.
                 float startX = 0.21205357142857144f;
                 // Fractions of the 16:9 band; for 1920x1080 the crop is x 407, y 241, size
