@@ -186,6 +186,7 @@ namespace SellOutApp.Droid.Activities
                 // Taking a picture stops the preview, so it is restarted here to let the user try
                 // again after a failure.
                 camera.StartPreview();
+                takePictureButton.Click += TakePictureButton_Click;
             }
         }
 
@@ -198,6 +199,8 @@ namespace SellOutApp.Droid.Activities
         public void TakePictureButton_Click(object sender, EventArgs e)
         {
             // Only the JPEG callback is supplied. The preview stays stopped until it is restarted.
+            // The button is detached until then, so a second tap does not take a picture in progress.
+            takePictureButton.Click -= TakePictureButton_Click;
             camera.TakePicture(null, null, this);
         }
 
