@@ -145,6 +145,7 @@ namespace SellOutApp.Droid.Activities
                 // payload small.
                 var resized = ImageProcessingService.DownscaleToMaxAllowedDimension(bitmap, 1024);
                 resized.Compress(Bitmap.CompressFormat.Jpeg, 60, stream);
+                resized.Recycle();
                 return stream.ToArray();
             }
         }
@@ -174,11 +175,13 @@ namespace SellOutApp.Droid.Activities
             // Image data is the raw bytes
             try
             {
-                var bitmap = BitmapFactory.DecodeByteArray(image, 0, image.Length);
+                var decoded = BitmapFactory.DecodeByteArray(image, 0, image.Length);
                 // Crop the square section of the image that was visible in the camera view
                 // Because the preview is 16:9, we need to convert the height the camera is saving to match
-                bitmap = Bitmap.CreateBitmap(bitmap, 0, 0, (int)(((float)bitmap.Width / previewRatio) * cropRatio), bitmap.Height);
+                var bitmap = Bitmap.CreateBitmap(decoded, 0, 0, (int)(((float)decoded.Width / previewRatio) * cropRatio), decoded.Height);
                 byte[] imageBytes = CompressBitmapToByteArray(bitmap);
+                decoded.Recycle();
+                bitmap.Recycle();
                 await ViewModel.GoToConfirmView.ExecuteAsync(imageBytes);
             }
             catch (Exception e)
