@@ -365,9 +365,9 @@ namespace SellOutApp.Droid.Helpers
             // The divider ends up placed just above the child's top margin and spans the intrinsic
             // height.
             int bottom = child.Top - layoutParams.TopMargin;
-            int top = bottom + divider.IntrinsicHeight;
+            int top = bottom - divider.IntrinsicHeight;
 
-            divider.SetBounds(left, bottom, right, top);
+            divider.SetBounds(left, top, right, bottom);
             divider.Draw(c);
         }
     }
