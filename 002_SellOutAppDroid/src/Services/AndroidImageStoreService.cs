@@ -43,9 +43,8 @@ namespace SellOutApp.Droid.Services
         public static void SaveImage(Bitmap bitmap, string fileSuffix)
         {
             using var outputStream = new MemoryStream();
-            // Encoded as PNG at quality 100, so the bytes are PNG even though the target name ends
-            // in .jpg.
-            bitmap.Compress(Bitmap.CompressFormat.Png, 100, outputStream);
+            // Encoded as JPEG at quality 100, as the target name ends in .jpg.
+            bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, outputStream);
             outputStream.Seek(0, System.IO.SeekOrigin.Begin);
             SaveImage(outputStream.ToArray(), fileSuffix);
         }
