@@ -128,8 +128,8 @@ namespace SellOutApp.Droid.Activities
                 warrantyDateValueTextView.Click += WarrantyDateValueTextView_Click;
             }
             sellerNameValueTextView.SetOnTouchListener(this);
-            // Unlike the other handlers, this TextChanged handler and the touch listeners are not
-            // removed in OnPause. Each resume adds another TextChanged subscription.
+            // The touch listeners are set again on each resume (a set replaces the previous one);
+            // the TextChanged handler is removed in OnPause like the other handlers.
             sellerNameValueTextView.TextChanged += SellerNameValueTextView_TextChanged;
             deviceNameValueTextView.SetOnTouchListener(this);
 
@@ -145,6 +145,7 @@ namespace SellOutApp.Droid.Activities
             scanTypeValueSpinner.ItemSelected -= ScanTypeValueSpinner_ItemSelected;
             clientNationalityValueSpinner.ItemSelected -= ClientNationalityValueSpinner_ItemSelected;
             salesDateValueTextView.Click -= SalesDateValueTextView_Click;
+            sellerNameValueTextView.TextChanged -= SellerNameValueTextView_TextChanged;
             if (warrantyDateValueTextView != null)
             {
                 warrantyDateValueTextView.Click -= WarrantyDateValueTextView_Click;
