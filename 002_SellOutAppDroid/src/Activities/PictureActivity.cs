@@ -102,12 +102,16 @@ namespace SellOutApp.Droid.Activities
             base.OnPause();
             cancelButton.Click -= CancelButton_ClickAsync;
             takePictureButton.Click -= TakePictureButton_Click;
+            // Released on every pause, so the next resume can open it again.
+            camera.StopPreview();
+            camera.Release();
+            camera = null;
         }
 
         public void OnSurfaceTextureAvailable(Android.Graphics.SurfaceTexture surface, int width, int height)
         {
-            // Notifies us that the camera is initialised
-            camera = Android.Hardware.Camera.Open();
+            // Notifies us that the preview surface is ready; the camera OnResume opened previews on it
+            camera = camera ?? Android.Hardware.Camera.Open();
             camera.SetDisplayOrientation(90);
 
             var previewSize = camera.GetParameters().PreviewSize;
@@ -141,6 +145,7 @@ namespace SellOutApp.Droid.Activities
                 // payload small.
                 var resized = ImageProcessingService.DownscaleToMaxAllowedDimension(bitmap, 1024);
                 resized.Compress(Bitmap.CompressFormat.Jpeg, 60, stream);
+                resized.Recycle();
                 return stream.ToArray();
             }
         }
@@ -148,8 +153,9 @@ namespace SellOutApp.Droid.Activities
         public bool OnSurfaceTextureDestroyed(Android.Graphics.SurfaceTexture surface)
         {
             // Notifies us whenever the camera is closed (eg, when leaving the activity)
-            camera.StopPreview();
-            camera.Release();
+            // OnPause has already released the camera when the activity is left.
+            camera?.StopPreview();
+            camera?.Release();
             // Returning true tells the framework the SurfaceTexture can be released now that the
             // camera no longer uses it.
             return true;
@@ -169,11 +175,13 @@ namespace SellOutApp.Droid.Activities
             // Image data is the raw bytes
             try
             {
-                var bitmap = BitmapFactory.DecodeByteArray(image, 0, image.Length);
+                var decoded = BitmapFactory.DecodeByteArray(image, 0, image.Length);
                 // Crop the square section of the image that was visible in the camera view
                 // Because the preview is 16:9, we need to convert the height the camera is saving to match
-                bitmap = Bitmap.CreateBitmap(bitmap, 0, 0, (int)(((float)bitmap.Width / previewRatio) * cropRatio), bitmap.Height);
+                var bitmap = Bitmap.CreateBitmap(decoded, 0, 0, (int)(((float)decoded.Width / previewRatio) * cropRatio), decoded.Height);
                 byte[] imageBytes = CompressBitmapToByteArray(bitmap);
+                decoded.Recycle();
+                bitmap.Recycle();
                 await ViewModel.GoToConfirmView.ExecuteAsync(imageBytes);
             }
             catch (Exception e)
@@ -181,6 +189,7 @@ namespace SellOutApp.Droid.Activities
                 // Taking a picture stops the preview, so it is restarted here to let the user try
                 // again after a failure.
                 camera.StartPreview();
+                takePictureButton.Click += TakePictureButton_Click;
             }
         }
 
@@ -193,6 +202,8 @@ namespace SellOutApp.Droid.Activities
         public void TakePictureButton_Click(object sender, EventArgs e)
         {
             // Only the JPEG callback is supplied. The preview stays stopped until it is restarted.
+            // The button is detached until then, so a second tap does not take a picture in progress.
+            takePictureButton.Click -= TakePictureButton_Click;
             camera.TakePicture(null, null, this);
         }
 
