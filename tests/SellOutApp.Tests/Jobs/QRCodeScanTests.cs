@@ -56,7 +56,7 @@ namespace SellOutApp.Tests.Jobs
         }
 
         [Fact]
-        public void UnknownCardIsInvalidAndAPairedCardSkipsTheDatamatrix()
+        public void UnknownCardIsInvalidAndAPairedCardSkipsTheDatamatrixThenTwoQuickShutterTapsTakeOnePicture()
         {
             using var device = office.PairedDevice(103);
             Until(device, "screen: HomeActivity");
@@ -70,22 +70,12 @@ namespace SellOutApp.Tests.Jobs
             var screen = device.Screen();
             Assert.DoesNotContain("title TextView \"Scan the watch\"", screen);
             Assert.Contains("take_picture_aim_003", Until(device, "screen: PictureActivity"));
-        }
 
-        /// <summary>Two quick taps on the shutter, both before the picture comes: one picture, then Confirm.</summary>
-        [Fact]
-        public void QuickDoubleTapOnTheShutterTakesOnePicture()
-        {
-            using var device = office.PairedDevice(103);
-            Until(device, "screen: HomeActivity");
-            device.Run("tap scan_button");
-            device.Run("code " + Card + "LGC847261930");
-            Until(device, "screen: PictureActivity");
-
+            // Two quick taps on the shutter, both before the picture comes: one picture, then Confirm.
             var shutter = Android.App.ActivityHost.Current.CurrentActivity.FindViewById(SellOutApp.Droid.Resource.Id.take_pictures_button);
             Android.OS.Looper.Post(() => { shutter.Tap(); shutter.Tap(); });
             Assert.Equal("", device.Run("wait 1000"));
-            Until(device, "screen: ConfirmActivity");
+            Assert.Contains("screen: ConfirmActivity", Until(device, "screen: ConfirmActivity"));
         }
 
         /// <summary>Brand 002 (a build of its own, as a child process): EAN, then serial, then Confirm.</summary>
