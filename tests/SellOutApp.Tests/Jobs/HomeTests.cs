@@ -104,8 +104,8 @@ namespace SellOutApp.Tests.Jobs
 
                 // A record not sent and one sent: the badge shows 1 when Home appears again.
                 var records = Mvx.IoCProvider.Resolve<ISellOutDataRepository>();
-                records.Save(new SellOutData { TransactionId = "home-queued", SyncStatus = SyncStatus.Pending }).Wait();
-                records.Save(new SellOutData { TransactionId = "home-sent", SyncStatus = SyncStatus.Sent }).Wait();
+                records.Save(new SellOutData { TransactionId = "home-queued", SyncStatus = SyncStatus.Pending, Metadata = new Dictionary<string, string>() }).Wait();
+                records.Save(new SellOutData { TransactionId = "home-sent", SyncStatus = SyncStatus.Sent, Metadata = new Dictionary<string, string>() }).Wait();
                 device.Run("tap home_summary_button");
                 Assert.Contains("screen: SummaryActivity", Now(device));
                 device.Run("back");
